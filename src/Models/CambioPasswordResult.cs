@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace ApiUsuarios.Models
+{
+    public class CambioPasswordResult
+    {
+        [Key]
+        public string respuesta { get; set; } 
+    }
+}

@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace ApiUsuarios.Models
+{
+    public class ValidarProteccionResult
+    {
+        [Key]
+        public Boolean respuesta { get; set; } 
+    }
+}
