@@ -58,7 +58,7 @@ namespace ApiUsuarios.Controllers
                     Value = tblUsuario.Placa
                 };
 
-                var resultado = await context.Database.ExecuteSqlRawAsync("EXEC spUsuarioInsert @Nombre,@Apellido, @Email,@Password, @IdRol,@IdTransportadora,@Placa", param1, param2, param3, param4, param5, param6, param7);
+                await context.Database.ExecuteSqlRawAsync("EXEC spUsuarioInsert @Nombre,@Apellido, @Email,@Password, @IdRol,@IdTransportadora,@Placa", param1, param2, param3, param4, param5, param6, param7);
 
                 return Ok(new { Message = "Usuario Creado exitosamente" });
             }
